@@ -289,7 +289,8 @@ namespace Autodesk.Revit.DB.Infrastructure
         {
             using Alignment3d alignment = RevitAlignmentData.GetScaledAlignment(AlignmentSchema.GetJSON(Element));
             // The displayed stations are turned into distances along the curve, because the
-            // curve-end helper works in distances and gives stations back.
+            // curve-end helper works in distances; the distances it gives back are turned into
+            // stations below.
             double startDistance = alignment.GetDistanceAtStation(DisplayedStartStation);
             double endDistance = alignment.GetDistanceAtStation(DisplayedEndStation);
             var curveData = RevitAlignmentData.GetDisplayedHorizontalCurveEndsData(alignment, startDistance, endDistance);
@@ -300,7 +301,7 @@ namespace Autodesk.Revit.DB.Infrastructure
             foreach (Tuple<double, Vec3d, HCurveType, HCurveType> data in curveData)
             {
                 HorizontalCurveEndpoint endpoint = new HorizontalCurveEndpoint();
-                endpoint.Station = data.Item1;
+                endpoint.Station = alignment.GetStationAtDistance(data.Item1);
                 endpoint.PreviousCurveType = HorizontalCurveEndpoint.ToHorizontalCurveType(data.Item3);
                 endpoint.NextCurveType = HorizontalCurveEndpoint.ToHorizontalCurveType(data.Item4);
                 result.Add(endpoint);
