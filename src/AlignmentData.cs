@@ -240,19 +240,19 @@ namespace Autodesk.Revit.DB.Infrastructure
                 {
                     if (MathComparisonUtils.IsLessThan(DisplayedStartDistance, 0.0))
                     {
-                        DisplayedStartDistance += MaxOffsetIncrement;
+                        DisplayedStartDistance = Math.Min(DisplayedStartDistance + MaxOffsetIncrement, totalLinearLength);
                     }
                     if (MathComparisonUtils.IsGreaterThan(DisplayedStartDistance, totalLinearLength))
                     {
-                        DisplayedStartDistance -= MaxOffsetIncrement;
+                        DisplayedStartDistance = Math.Max(DisplayedStartDistance - MaxOffsetIncrement, 0.0);
                     }
                     if (MathComparisonUtils.IsLessThan(DisplayedEndDistance, 0.0))
                     {
-                        DisplayedEndDistance += MaxOffsetIncrement;
+                        DisplayedEndDistance = Math.Min(DisplayedEndDistance + MaxOffsetIncrement, totalLinearLength);
                     }
                     if (MathComparisonUtils.IsGreaterThan(DisplayedEndDistance, totalLinearLength))
                     {
-                        DisplayedEndDistance -= MaxOffsetIncrement;
+                        DisplayedEndDistance = Math.Max(DisplayedEndDistance - MaxOffsetIncrement, 0.0);
                     }
                 }
 

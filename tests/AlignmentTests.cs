@@ -142,6 +142,12 @@ namespace Tests
             Assert.Equal(100 + Length, alignment.EndStation, 1e-3);
             Assert.Equal(120, alignment.DisplayedStartStation, 1e-9);
             Assert.Equal(700, alignment.DisplayedEndStation, 1e-9);
+
+            // A 2 m line, shorter than the 10 ft step that pulls an offset limit back onto it.
+            string shortLine = "{ \"GUID\": \"" + Guid.NewGuid() + "\", \"Name\": \"Short\", \"Horizontal\": { \"StartPoint\": [0.0, 0.0], \"StartDirection\": 0.0, \"Curves\": [ { \"Type\": \"Line\", \"Length\": 2.0 } ] } }";
+            AlignmentData data = new AlignmentData() { JSON = shortLine, DisplayedEndDistance = 2 / 0.3048, MaxDisplayedStartOffset = -3 };
+            alignment = Alignment.CreateAlignment(new Document(), data);
+            Assert.Equal(2 / 0.3048, alignment.DisplayedStartStation, 1e-9);
         }
 
         [Fact]
