@@ -74,10 +74,10 @@ namespace Autodesk.Revit.DB.Infrastructure
                 // included, is rejected before Category is read.
                 return false;
             }
-            Category cate = element.Category;
+            Category category = element.Category;
             // A DirectShape in any other category, or with no category at all, is not treated as
             // an alignment, even if it carries alignment schema data.
-            if (cate == null || cate.BuiltInCategory != BuiltInCategory.OST_Alignments)
+            if (category == null || category.BuiltInCategory != BuiltInCategory.OST_Alignments)
             {
                 return false;
             }
@@ -565,17 +565,17 @@ namespace Autodesk.Revit.DB.Infrastructure
             directShapeType.AppendShape(new List<GeometryObject>(revitData.TypeCurves2d), DirectShapeTargetViewType.ElevationView);
             directShapeType.AppendShape(new List<GeometryObject>(revitData.Points2d), DirectShapeTargetViewType.ElevationView);
 
-            String terrainDefinitionName = revitData.GUID;
+            String definitionName = revitData.GUID;
 
             // Since adding the shape definition just created utilize the definition types
             // we need to add this newly created definition to the library
             DirectShapeLibrary dslibrary = DirectShapeLibrary.GetDirectShapeLibrary(doc);
             // CreateElementInstance below finds the definition by this name, so the definition has
             // to be in the library first or the instance cannot be created.
-            dslibrary.AddDefinitionType(terrainDefinitionName, directShapeType.Id);
+            dslibrary.AddDefinitionType(definitionName, directShapeType.Id);
 
             DirectShape directShape = DirectShape.CreateElementInstance(doc, directShapeType.Id, new ElementId(BuiltInCategory.OST_Alignments),
-              terrainDefinitionName, revitData.InstanceTrf);
+              definitionName, revitData.InstanceTrf);
 
             directShape.ApplicationId = Properties.Resources.DefaultAlignmentApplicationId;
             directShape.ApplicationDataId = Properties.Resources.DefaultAlignmentApplicationDataId;

@@ -262,7 +262,7 @@ namespace Autodesk.Revit.DB.Infrastructure
                 List<double> tessellationDistances = new List<double>();
 
                 // points 2d path data by distance along the alignment solution
-                Dictionary<XYZ, int> dBy_pt_sz = new Dictionary<XYZ, int>(); // (point and size)
+                Dictionary<XYZ, int> markerSizeByPoint = new Dictionary<XYZ, int>(); // (point and size)
 
                 Vec3d startPlanPoint = new Vec3d();
                 Vec3d endPlanPoint = new Vec3d();
@@ -286,12 +286,12 @@ namespace Autodesk.Revit.DB.Infrastructure
                 // insert skips the marker and does not stop the build.
                 if (Utilities.Succeeded(sc, "RevitAlignmentData(insert start point)"))
                 {
-                    dBy_pt_sz.Add(new XYZ(startPlanPoint.X, startPlanPoint.Y, startPlanPoint.Z), DisplayedStartEndPointSize);
+                    markerSizeByPoint.Add(new XYZ(startPlanPoint.X, startPlanPoint.Y, startPlanPoint.Z), DisplayedStartEndPointSize);
                 }
                 sc = TessellationOptions.InsertDistance(DisplayedEndDistance, MinimumTessellationDistanceIncrement_Feet, tessellationDistances);
                 if (Utilities.Succeeded(sc, "RevitAlignmentData(insert end point)"))
                 {
-                    dBy_pt_sz.Add(new XYZ(endPlanPoint.X, endPlanPoint.Y, endPlanPoint.Z), DisplayedStartEndPointSize);
+                    markerSizeByPoint.Add(new XYZ(endPlanPoint.X, endPlanPoint.Y, endPlanPoint.Z), DisplayedStartEndPointSize);
                 }
 
                 Dictionary<double, double> majorStations = new Dictionary<double, double>();
@@ -331,7 +331,7 @@ namespace Autodesk.Revit.DB.Infrastructure
                         sc = TessellationOptions.InsertDistance(majorStationLinearDistance, MinimumTessellationDistanceIncrement_Feet, tessellationDistances);
                         if (Utilities.Succeeded(sc, "RevitAlignmentData(looping majorStations, InsertDistance)"))
                         {
-                            dBy_pt_sz.Add(new XYZ(majorStationPlanPoint.X, majorStationPlanPoint.Y, majorStationPlanPoint.Z), MajorStationPointSize);
+                            markerSizeByPoint.Add(new XYZ(majorStationPlanPoint.X, majorStationPlanPoint.Y, majorStationPlanPoint.Z), MajorStationPointSize);
                         }
                     }
                 }
@@ -352,7 +352,7 @@ namespace Autodesk.Revit.DB.Infrastructure
                     sc = TessellationOptions.InsertDistance(horCurveEndpointSta, MinimumTessellationDistanceIncrement_Feet, tessellationDistances);
                     if (Utilities.Succeeded(sc, "RevitAlignmentData(looping horizontalCurveEndpoints, InsertDistance)"))
                     {
-                        dBy_pt_sz.Add(new XYZ(horCurveEndpointPlanPoint.X, horCurveEndpointPlanPoint.Y, horCurveEndpointPlanPoint.Z), HorizontalCurveEndPointSize);
+                        markerSizeByPoint.Add(new XYZ(horCurveEndpointPlanPoint.X, horCurveEndpointPlanPoint.Y, horCurveEndpointPlanPoint.Z), HorizontalCurveEndPointSize);
                     }
                 }
 
@@ -433,12 +433,12 @@ namespace Autodesk.Revit.DB.Infrastructure
                 // Now use 2d path data to examine all interesting Points
 
                 // Points to display...
-                foreach (var path2dPoint in dBy_pt_sz)
+                foreach (var marker in markerSizeByPoint)
                 {
-                    int pathPointSize = path2dPoint.Value;
+                    int pathPointSize = marker.Value;
                     // Marker points go through the full location transform. The plan copy then has
                     // Z set to 0, while the 3D copy keeps the transformed Z.
-                    var path2dCoords = locationTransform.OfPoint(path2dPoint.Key);
+                    var path2dCoords = locationTransform.OfPoint(marker.Key);
                     Points2d.Add(
                         Autodesk.Revit.DB.Point.Create(
                             new XYZ(path2dCoords.X, path2dCoords.Y, 0.0),
@@ -461,7 +461,7 @@ namespace Autodesk.Revit.DB.Infrastructure
 
                 // 3d adjustment: vertical offset.
 
-                double revitProfileVeticalOffset = 0.0;
+                double revitProfileVerticalOffset = 0.0;
 
                 // Z extremes are measured after the project location transform, so the centring
                 // uses the same coordinates as the 3D curves built above.
@@ -486,13 +486,13 @@ namespace Autodesk.Revit.DB.Infrastructure
                 // The vertical offset is the midpoint of the Z range. For example, Z values from
                 // 10 to 30 give 10 + (30 - 10) / 2 = 20, so the 3D geometry is centred on Z = 0
                 // once it is moved by -20.
-                revitProfileVeticalOffset = overallNegativeZ + (overallPositiveZ - overallNegativeZ) / 2.0;
+                revitProfileVerticalOffset = overallNegativeZ + (overallPositiveZ - overallNegativeZ) / 2.0;
 
                 // create a transform to use to move things in three dimensions - this is a T3 multply...
                 Transform verticalOffsetTrf = Transform.Identity;
                 // This transform translates only; its rotation part stays identity. X and Y come
                 // from InstanceTrf's origin and Z is the negated midpoint.
-                verticalOffsetTrf.Origin = new XYZ(InstanceTrf.Origin.X, InstanceTrf.Origin.Y, -revitProfileVeticalOffset);
+                verticalOffsetTrf.Origin = new XYZ(InstanceTrf.Origin.X, InstanceTrf.Origin.Y, -revitProfileVerticalOffset);
 
                 // use the transform to move the 3d curves        
                 TypeCurves3d = TypeCurves3d.Select(type3dCurve => type3dCurve.CreateTransformed(verticalOffsetTrf)).ToList();
