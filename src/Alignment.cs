@@ -494,17 +494,16 @@ namespace Autodesk.Revit.DB.Infrastructure
                 return;
             }
 
-            // The 2D curves and points go into the type's elevation-view representation. The cast
-            // assumes every item in TypeCurves2d is a Curve and every item in Points2d is a Point.
+            // The 2D curves and points go into the type's elevation-view representation.
             ViewShapeBuilder shapeBuilder = new ViewShapeBuilder(DirectShapeTargetViewType.ElevationView);
-            foreach (GeometryObject obj in revitData.TypeCurves2d)
+            foreach (Curve curve in revitData.TypeCurves2d)
             {
-                shapeBuilder.AddCurve(obj as Curve);
+                shapeBuilder.AddCurve(curve);
             }
 
-            foreach (GeometryObject obj in revitData.Points2d)
+            foreach (Autodesk.Revit.DB.Point point in revitData.Points2d)
             {
-                shapeBuilder.AddPoint(obj as Autodesk.Revit.DB.Point);
+                shapeBuilder.AddPoint(point);
             }
             directShapeType.SetShape(shapeBuilder);
 
@@ -837,8 +836,7 @@ namespace Autodesk.Revit.DB.Infrastructure
             }
             // Z is dropped to project the tangent into plan before normalizing. A purely vertical
             // tangent would give a zero vector here.
-            XYZ normalizedTangent = new XYZ(tangent.X, tangent.Y, 0);
-            return normalizedTangent.Normalize();
+            return new XYZ(tangent.X, tangent.Y, 0).Normalize();
         }
 
         /// <summary>
@@ -866,8 +864,7 @@ namespace Autodesk.Revit.DB.Infrastructure
             // The perpendicular is taken from the full 3D tangent and then flattened to plan, so
             // on grades the direction is normalized only after Z is dropped.
             Vec3d normal = Alignment3d.GetPerpendicular(tangent);
-            XYZ normalizedNormal = new XYZ(normal.X, normal.Y, 0);
-            return normalizedNormal.Normalize();
+            return new XYZ(normal.X, normal.Y, 0).Normalize();
         }
     }
 }

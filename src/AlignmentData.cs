@@ -407,7 +407,7 @@ namespace Autodesk.Revit.DB.Infrastructure
                 // segments. If two consecutive points coincide, Line.CreateBound throws.
                 for (int index = 1; index < path3dPoints.Count; index++) // This works by adding a curve to the first point list index "1" creating a sequence of positions
                 {
-                    TypeCurves3d.Add((Line.CreateBound(path3dPoints[index - 1], path3dPoints[index]) as Curve).CreateTransformed(locationTransform));
+                    TypeCurves3d.Add(Line.CreateBound(path3dPoints[index - 1], path3dPoints[index]).CreateTransformed(locationTransform));
                     // The 3d path has z != 0
                 }
 
@@ -427,7 +427,7 @@ namespace Autodesk.Revit.DB.Infrastructure
 
                 for (int index = 1; index < path2dPoints.Count; index++) // This works by adding a curve to the first point list index "1" creating a sequence of positions
                 {
-                    TypeCurves2d.Add((Line.CreateBound(path2dPoints[index - 1], path2dPoints[index]) as Curve).CreateTransformed(planTransform));
+                    TypeCurves2d.Add(Line.CreateBound(path2dPoints[index - 1], path2dPoints[index]).CreateTransformed(planTransform));
                 }
 
                 // Now use 2d path data to examine all interesting Points
@@ -521,9 +521,8 @@ namespace Autodesk.Revit.DB.Infrastructure
             {
                 throw new ArgumentNullException(nameof(JSON));
             }
-            AecAlignment alignment = null;
             // Create the alignment and scale it by its stored scale factor.
-            alignment = InfraMapper.FromInfraJSON(JSON, out double scaleFactor, out string _);
+            AecAlignment alignment = InfraMapper.FromInfraJSON(JSON, out double scaleFactor, out string _);
             if (alignment == null)
             {
                 throw new InvalidOperationException("Internal error getting alignment.");
